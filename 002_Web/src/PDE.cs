@@ -29,7 +29,8 @@ namespace Web
             a = model.A;
             x0 = model.X0;
             k = model.F;
-
+            if (Nx < 2 || Nx > 10001 || Nt > 100000 || dt == 0)
+                throw (new ArgumentException("Niepoprawne parametry: Nx od 2 do 10001, nt najwyzej 100000, dt rozne od zera"));
         }
 
 

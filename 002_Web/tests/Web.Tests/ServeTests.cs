@@ -27,10 +27,10 @@ namespace Web.Tests
             return port;
         }
 
-        static FormUrlEncodedContent Form(string nx, string nt) => new FormUrlEncodedContent(new Dictionary<string, string>
+        static FormUrlEncodedContent Form(string nx, string nt, string dt = "0.001") => new FormUrlEncodedContent(new Dictionary<string, string>
         {
             ["Nx"] = nx, ["Xmin"] = "-10", ["Xmax"] = "10", ["Nt"] = nt,
-            ["dt"] = "0.001", ["A"] = "-1", ["X0"] = "-5", ["F"] = "0",
+            ["dt"] = dt, ["A"] = "-1", ["X0"] = "-5", ["F"] = "0",
         });
 
         [Fact]
@@ -85,11 +85,15 @@ namespace Web.Tests
                     Assert.Equal(1.0, double.Parse(rows[n].Groups[3].Value, CultureInfo.InvariantCulture), 1e-9);
                 }
 
-                HttpResponseMessage failed = await client.PostAsync(baseUrl + "/Pretty/Calculate", Form("", "5"));
-                Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
-                string error = await failed.Content.ReadAsStringAsync();
-                Assert.Contains("<h1>Błąd</h1>", error);
-                Assert.DoesNotContain("<form", error);
+                foreach (var (nx, nt, dt) in new[] { ("", "5", "0.001"), ("1", "5", "0.001"), ("101", "5", "0"),
+                    ("10002", "1", "0.001"), ("2", "100001", "0.001") })
+                {
+                    HttpResponseMessage failed = await client.PostAsync(baseUrl + "/Pretty/Calculate", Form(nx, nt, dt));
+                    Assert.Equal(HttpStatusCode.InternalServerError, failed.StatusCode);
+                    string error = await failed.Content.ReadAsStringAsync();
+                    Assert.Contains("<h1>Błąd</h1>", error);
+                    Assert.DoesNotContain("<form", error);
+                }
             }
             finally
             {
