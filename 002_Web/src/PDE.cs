@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Numerics;
-using System.Numerics;
 
 namespace Web
 {
@@ -48,14 +47,14 @@ namespace Web
         {
             return k * dt;
         }
-        private System.Numerics.Complex gauss(double x)
+        private Complex gauss(double x)
         {
             double f = (x - x0) / (2.0 * a);
-            return System.Numerics.Complex.Exp(-f * f + Complex.ImaginaryOne * k * x);
+            return Complex.Exp(-f * f + Complex.ImaginaryOne * k * x);
         }
-        private static System.Numerics.Complex V(double x) { return new Complex(x * x, 0); }
-        private System.Numerics.Complex S2() { return new Complex(-1.0 / 2.0, 0) / (Complex.ImaginaryOne * 1.0); }
-        private System.Numerics.Complex S0(double x) { return V(x) / (Complex.ImaginaryOne * 1.0); }
+        private static Complex V(double x) { return x * x; }
+        private Complex S2() { return new Complex(-1.0 / 2.0, 0) / (Complex.ImaginaryOne * h); }
+        private Complex S0(double x) { return V(x) / (Complex.ImaginaryOne * h); }
 
         private void zapiszPsi(Complex[] Psi, int k)
         {
