@@ -77,10 +77,10 @@ namespace Web
 
         public List<string> tdse()
         {
-            Complex[] f = new Complex[Nx];
-            Complex[] g = new Complex[Nx];
-            Complex[] i = new Complex[Nx];
-            Complex[] j = new Complex[Nx];
+            Complex[] A = new Complex[Nx];
+            Complex[] B = new Complex[Nx];
+            Complex[] C = new Complex[Nx];
+            Complex[] D = new Complex[Nx];
             Complex[] Psi = new Complex[Nx];
             double nrm = 0;
             for (int n = 0; n < Nx; n++)
@@ -98,19 +98,19 @@ namespace Web
                 {
                     for (int n = 0; n < Nx; n++)
                     {
-                        f[n] = -S2() / dx();
-                        g[n] = 2.0 * dx() / dt + 2 * S2() / dx() - dx() * S0(x(n));
-                        i[n] = -S2() / dx();
-                        j[n] = Psi[n] * (2.0 * dx() / dt - 2 * S2() / dx() + dx() * S0(x(n)));
-                        if (n < Nx - 1) j[n] += Psi[n + 1] * S2() / dx();
-                        if (n > 0) j[n] += Psi[n - 1] * S2() / dx();
+                        A[n] = -S2() / dx();
+                        B[n] = 2.0 * dx() / dt + 2 * S2() / dx() - dx() * S0(x(n));
+                        C[n] = -S2() / dx();
+                        D[n] = Psi[n] * (2.0 * dx() / dt - 2 * S2() / dx() + dx() * S0(x(n)));
+                        if (n < Nx - 1) D[n] += Psi[n + 1] * S2() / dx();
+                        if (n > 0) D[n] += Psi[n - 1] * S2() / dx();
                     }
 
-                    f[Nx - 1] = 0;
-                    i[0] = 0;
+                    A[Nx - 1] = 0;
+                    C[0] = 0;
                     try
                     {
-                        UkladTrojprzekatniowy.rozw3p(Nx, f, g, i, j, Psi);
+                        UkladTrojprzekatniowy.rozw3p(Nx, A, B, C, D, Psi);
                     }
                     catch (Exception ex)
                     {
@@ -119,18 +119,17 @@ namespace Web
                     }
                 }
                 nrm = 0;
-                double x10 = 0;
+                double sr = 0;
                 for (int n = 0; n < Nx; n++)
                 {
                     double prob = Psi[n].Magnitude * Psi[n].Magnitude;
                     nrm += prob;
-                    x10 += x(n) * prob;
+                    sr += x(n) * prob;
                 }
                 nrm *= dx();
-                x10 *= dx();
-                Console.WriteLine(kk + "\t" + t(kk).ToString(formatProvider) + "\t" + nrm.ToString(formatProvider) + "\t" + x10.ToString(formatProvider));
-                string temp = (kk + "\t" + t(kk).ToString(formatProvider) + "\t" + nrm.ToString(formatProvider) + "\t" + x10.ToString(formatProvider));
-                result.Add(temp);
+                sr *= dx();
+                Console.WriteLine(kk + "\t" + t(kk).ToString(formatProvider) + "\t" + nrm.ToString(formatProvider) + "\t" + sr.ToString(formatProvider));
+                result.Add(kk + "\t" + t(kk).ToString(formatProvider) + "\t" + nrm.ToString(formatProvider) + "\t" + sr.ToString(formatProvider));
             } // for kk
             return result;
         }
