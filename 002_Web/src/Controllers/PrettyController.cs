@@ -23,8 +23,8 @@ namespace Web.Controllers
         [HttpPost]
         public ActionResult Calculate(ViewModel model)
         {
-            var obj = new Web.PDE(model);
-            model.Values = obj.tdse();
+            var pde = new Web.PDE(model);
+            model.Values = pde.tdse();
 
             return View("Index",model);
         }
