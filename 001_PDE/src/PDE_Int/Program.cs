@@ -54,7 +54,7 @@ namespace PDE_Int
                 string wiersz = x(i).ToString(formatProvider) + "\t" + Psi[i].Real.ToString(formatProvider) + "\t" + Psi[i].Imaginary.ToString(formatProvider) + "\t" + (Psi[i].Magnitude * Psi[i].Magnitude).ToString(formatProvider);
                 wierszePliku.Add(wiersz);
             }
-            File.WriteAllLines(String.Concat("Psi" + k + ".dat"), wierszePliku);
+            File.WriteAllLines("Psi" + k + ".dat", wierszePliku);
         }
 
         static void tdse()
